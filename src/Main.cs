@@ -317,9 +317,20 @@ public partial class map_class
         this.lines.Clear();
     }
 
+    public bool inRange(int x, int y)
+    {
+        return x >= 0 && y >= 0 && x < this.size.X && y < this.size.Y;
+    }
+
     public mapTile getTile(int x, int y)
     {
         return (this.inRange(x, y)) ? this.ServerMap[x, y] : null;
+    }
+
+    public mapTile getTile(ValueType position)
+    {
+        System.Drawing.Point p = (System.Drawing.Point)position;
+        return this.getTile(p.X, p.Y);
     }
 
     public void getBombTilesLine(int x, int y, int xDir, int yDir, int currentRange, List<mapTile> list)
@@ -380,6 +391,12 @@ public partial class map_class
            
         }
        return list;
+    }
+
+    public List<mapTile> getTilesInBombRange(ValueType position)
+    {
+        System.Drawing.Point p = (System.Drawing.Point)position;
+        return this.getTilesInBombRange(p.X, p.Y);
     }
 
     public void resetMap()
@@ -453,6 +470,16 @@ public class enemies_class
         }
     }
 
+    public void setDead()
+    {
+        foreach (player_class player in this.enemyPlayers.Values)
+            player.dead = true;
+    }
+
+    public List<player_class> getEnemies()
+    {
+        return new List<player_class>(this.enemyPlayers.Values);
+    }
 
     #endregion
 

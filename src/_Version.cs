@@ -46,14 +46,10 @@ using System.Reflection;
                 if (split.Length > 1)
                 {
                     this.major = (int)System.Convert.ToUInt32(split[0]);
-                    if (split.Length > 2)
-                    {
-                        this.minor = (int)System.Convert.ToUInt32(split[1]);
-                        // This check is always true at this point, because split.Length > 2
-                        // already holds.
-                        if (split.Length >= 3)
-                            this.build = (int)System.Convert.ToUInt32(split[2]);
-                    }
+                    this.minor = (int)System.Convert.ToUInt32(split[1]);
+                    // The build is read only when there is a third part.
+                    if (split.Length >= 3)
+                        this.build = (int)System.Convert.ToUInt32(split[2]);
                 }
             }
             else try// if there is no '.' decode the string as an integer

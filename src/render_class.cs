@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using TeltaNiaNet;
 
 public class render_class
 {
@@ -127,6 +128,75 @@ public class render_class
     public ai_class ai = null;
 
     public enemies_class enemies = null;
+
+    /// <summary>
+    /// Size in pixels of one map tile on the canvas.
+    /// </summary>
+    protected static int TILE_SIZE = 32;
+
+    /// <summary>
+    /// Draws the map with its bombs, players and the ai's search into an image on canvas, then the
+    /// move history. Walls, which have no sprite, are a plain fill.
+    /// </summary>
+    public void render()
+    {
+        if (canvas != null && map.ServerMap != null)
+        {
+            int s = TILE_SIZE;
+            Bitmap image = new Bitmap(map.size.X * s, map.size.Y * s);
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                foreach (mapTile tile in map.ServerMap)
+                {
+                    Rectangle rect = new Rectangle(tile.position.X * s, tile.position.Y * s, s, s);
+                    Bitmap bmp = getTileBitmap(tile);
+                    if (bmp != null)
+                        g.DrawImage(bmp, rect);
+                    else
+                        g.FillRectangle(Brushes.DimGray, rect);
+                }
+                foreach (abomb bomb in bombs1.bombList)
+                {
+                    drawSprite(g, bomb.explode ? "flame-0" : "bomb-" + bomb.state, bomb.position);
+                }
+                foreach (player_class enemy in enemies.getEnemies())
+                {
+                    if (!enemy.dead)
+                        drawSprite(g, "character-s-01", (Point)enemy.position);
+                }
+                drawSprite(g, "character-s-0", (Point)player1.position);
+
+                foreach (mapTile tile in map.ServerMap)
+                {
+                    int x = tile.position.X * s;
+                    int y = tile.position.Y * s;
+                    if (showWeights)
+                        g.DrawString(tile.weight.ToString(), drawFont, drawBrush, x, y);
+                    if (showScore)
+                        g.DrawString(tile.score.ToString(), drawFont, drawBrushScore, x, y + s / 2);
+                    if (showPath && tile.previous != null)
+                        g.DrawLine(pathPen, x + s / 2, y + s / 2, tile.previous.position.X * s + s / 2, tile.previous.position.Y * s + s / 2);
+                }
+                foreach (abomb bomb in bombs1.bombList)
+                {
+                    foreach (mapTile tile in map.getTilesInBombRange(bomb.position))
+                        g.FillRectangle(overLayBrush, tile.position.X * s, tile.position.Y * s, s, s);
+                }
+            }
+            canvas.Image = image;
+        }
+        renderAiMove();
+    }
+
+    /// <summary>
+    /// Draws a sprite on a map tile. A missing sprite is skipped.
+    /// </summary>
+    protected void drawSprite(Graphics g, string name, Point position)
+    {
+        Bitmap bmp = sprites.GetSprite(name);
+        if (bmp != null)
+            g.DrawImage(bmp, position.X * TILE_SIZE, position.Y * TILE_SIZE, TILE_SIZE, TILE_SIZE);
+    }
 
     /// <summary>
     /// Shifts the history one box along and puts the newest move in aiMove1. After moves A, B, C

@@ -293,6 +293,51 @@ namespace TeltaNiaNet
         }
 
         /// <summary>
+        /// The direct step towards the enemy, whatever lies in between.
+        /// </summary>
+        protected ActionMove moveTowardsEnemy(player_class enemy)
+        {
+            Point enemyPos = (Point)enemy.position;
+            Point playerPos = (Point)player.position;
+            return getMoveFromDir(enemyPos.X - playerPos.X, enemyPos.Y - playerPos.Y);
+        }
+
+        /// <summary>
+        /// The first step of this tick's searched path to the enemy's tile. Idle when the search did
+        /// not reach that tile or the first step can't be entered.
+        /// </summary>
+        protected ActionMove pathMoveTowardsEnemy(player_class enemy)
+        {
+            List<mapTile> path = new List<mapTile>(0);
+            getPathToTile(map.getTile(enemy.position), path);
+            if (path.Count == 0 || !checkValidMovement(path[path.Count - 1]))
+                return ActionMove.Idle;
+            return getMoveFromStep(path[path.Count - 1]);
+        }
+
+        /// <summary>
+        /// Escapes towards the safest tile the search reached. With no step to take, Block while an
+        /// enemy blocks us, else Idle.
+        /// </summary>
+        protected ActionMove getMoveFromPath(List<mapTile> tiles)
+        {
+            List<mapTile> path = new List<mapTile>(0);
+            getPathToTile(findSafestTile(tiles, new List<mapTile>(0), MIN_PATH_DISTANCE), path);
+            if (path.Count > 0)
+                return getMoveFromStep(path[path.Count - 1]);
+            return isBlocking() ? ActionMove.Block : ActionMove.Idle;
+        }
+
+        /// <summary>
+        /// The direction from the player's tile to a neighbouring tile.
+        /// </summary>
+        protected ActionMove getMoveFromStep(mapTile step)
+        {
+            Point playerPos = (Point)player.position;
+            return getMoveFromDir(step.position.X - playerPos.X, step.position.Y - playerPos.Y);
+        }
+
+        /// <summary>
         /// Manhattan distance, in steps along the grid.
         /// </summary>
         protected int distance(Point first, Point second)

@@ -256,7 +256,7 @@ public partial class map_class
     {
         _GUIlog log;
 
-        if(text.StartsWith("HEIGHT"))
+        if(text.StartsWith("HEIGHT "))
         {
             // Skips the seven-character prefix "HEIGHT " to leave just the value.
             string height = text.Substring(7, text.Length - 7);

@@ -17,19 +17,20 @@ public class _Tcp_Logic
     protected ServerState serverState = ServerState.waiting4Command;
 
     /// <summary>
-    /// Min values start at 999 ms, so the first measurement below that replaces them.
+    /// Min values start at double.MaxValue, so the first measurement replaces them.
     /// </summary>
     protected double maxMove = 0;
-    protected double minMove = 999;
+    protected double minMove = double.MaxValue;
     protected double totalMoveTime = 0;
     protected double averageMove = 0;
     /// <summary>
-    /// Counts every decoded map and is the divisor for both averages.
+    /// Counts every decoded map. It divides the AI time, and one less divides the round time,
+    /// because the first map only records a timestamp.
     /// </summary>
     protected double roundCounter = 0;
 
     protected double maxRound = 0;
-    protected double minRound = 999;
+    protected double minRound = double.MaxValue;
     protected double averageRound = 0;
     protected double totalRoundTime = 0;
 
@@ -109,12 +110,12 @@ public class _Tcp_Logic
     }
 
     /// <summary>
-    /// map1 and player1 are created before enemys1 and ai because those constructors take them as
-    /// references.
+    /// map1 (gameMap, or a new map when it is null) and player1 are created before enemys1 and ai
+    /// because those constructors take them as references.
     /// </summary>
     public void init(map_class gameMap)
     {
-        this.map1 = new map_class();
+        this.map1 = (gameMap != null) ? gameMap : new map_class();
 
         this.bombs1 = new bomb_class();
 
@@ -405,7 +406,7 @@ public class _Tcp_Logic
                             minRound = seconds;
                         if (seconds > maxRound)
                             maxRound = seconds;
-                        double roundAvg = total / roundCounter;
+                        double roundAvg = total / (roundCounter - 1);
                         averageRound = roundAvg;
                         this.setRoundTime("Round Time: " + "Current(" + seconds + ") Min(" + minRound + ") Max(" + maxRound + ") Avg(" + roundAvg + ")");
 

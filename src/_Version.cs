@@ -21,6 +21,7 @@ using System.Reflection;
             this.build = 0;
 
             string fullname = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            this.DecodeString(fullname);
             // Assembly versions have four parts, and the fourth is kept as revision.
             this.revision = (int)System.Convert.ToUInt32(fullname.Split('.')[3]);
         }

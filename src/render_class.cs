@@ -253,6 +253,7 @@ public class render_class
                 System.Drawing.Graphics canvasTile = System.Drawing.Graphics.FromImage(bmpTile);
                 canvasTile.DrawImage(bmp, 0, 0, w, h);
                 canvasTile.Save();
+                canvasTile.Dispose();
 
                 aiMove1.Image = bmpTile;
             }

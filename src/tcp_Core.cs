@@ -63,11 +63,11 @@ public class tcp_Core
                 {
                     System.GC.Collect();
                     if (client.tcpClient.Connected == false) break;//when disconnected exits the loop so the garbage collector can handle the cliant instance Nest
-                    // An empty line also returns 0, so it ends the loop the same way a disconnect
-                    // does.
+                    // An empty line returns 0 and is skipped. A closed connection returns -1.
                     nRead = this.readTcpString(ref clientStream, ref tcpdata);
-                    if (nRead <= 0)
+                    if (nRead < 0)
                     {
+                        p_connected = false;
                         log.write("This client has been disconnected from the server.", System.Drawing.Color.Red);
                         break;
                     }	// client disconnected
@@ -118,9 +118,9 @@ public class tcp_Core
         }
     }
     /// <summary>
-    /// Polls DataAvailable and sleeps 1 ms when it is empty, rather than blocking on a read.
-    /// Returns the line length without the newline, or -1 on overflow or an unreadable stream. A
-    /// '\r' before the newline stays in the data.
+    /// Blocks on ReadByte until the next byte arrives.
+    /// Returns the line length without the newline, or -1 on overflow, a closed connection or an
+    /// unreadable stream. A '\r' before the newline stays in the data.
     /// </summary>
     public int readTcpString(ref NetworkStream clientStream, ref byte[] tcpdata)
     {
@@ -129,22 +129,18 @@ public class tcp_Core
         {
             do
             {
-                if (clientStream.DataAvailable == true)
+                int edata = clientStream.ReadByte();
+                // -1 means the server has closed the connection.
+                if (edata == -1)
+                    return -1;
+                if (edata == 10)
                 {
-                    int edata = clientStream.ReadByte();
-                    if (edata == 10)
-                    {
-                        tcpdata[i] = 0;
-                        return i;
-                    }
+                    tcpdata[i] = 0;
+                    return i;
+                }
 
-                    tcpdata[i] = (byte)edata;
-                    i++;
-                }
-                else
-                {
-                    Thread.Sleep(1);
-                }
+                tcpdata[i] = (byte)edata;
+                i++;
                 // This check runs after each stored byte, so the write at index i never goes past
                 // the buffer.
                 if (i >= tcpdata.Length)// data error

@@ -43,6 +43,11 @@ public class AiTests
         Assert.Contains(ai.getAction(), new[] { "UP", "DOWN", "LEFT", "RIGHT" });
         ai.render(AiRenderMode.randomBomber);
         Assert.Equal("BOMB", ai.getAction());
+
+        // Rock in reach, but every free tile lies in the blast: randomBomber walks instead.
+        Game.Feed(client, Game.Tick(new string[0], new string[0], 1, 1, new[] { "+++++", "+..#+", "+++++" }));
+        ai.render(AiRenderMode.randomBomber);
+        Assert.Equal("RIGHT", ai.getAction());
     }
 
     [Fact]

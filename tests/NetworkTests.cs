@@ -31,6 +31,13 @@ public class NetworkTests
             server.Send(new[] { "BOMBS" });
             Assert.True(got.WaitOne(5000));
             Assert.Equal("BOMBS", received);
+
+            // The server closes the connection: the client sees it and can connect again.
+            server.peer.Close();
+            Game.WaitFor(() => !client.connected);
+            Assert.False(client.connected);
+            Assert.True(client.reConnect());
+            server.Accept();
         }
     }
 

@@ -18,5 +18,7 @@ public class VersionTests
         Assert.True(full.Equal(ref same));
         Assert.True(full.GreaterOrEqual(ref same));
         Assert.False(two.GreaterOrEqual(ref full));
+        // The parameterless form reads the running assembly's version.
+        Assert.Equal(typeof(_Version).Assembly.GetName().Version.ToString(3), new _Version().text);
     }
 }

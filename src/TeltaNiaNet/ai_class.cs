@@ -431,13 +431,17 @@ namespace TeltaNiaNet
                         if (tmpTile != null && tmpTile.walkAble)
                         {
                             List<mapTile> bombTiles = map.getTilesInBombRange(player.position);
+                            bool inRange = false;
                             foreach (mapTile tile in bombTiles)
                             {
                                 if (tmpTile == tile)
                                 {
-                                    return true;
+                                    inRange = true;
                                 }
                             }
+                            // Safe once a walkable tile lies outside the blast.
+                            if (!inRange)
+                                return true;
                         }
                     }
                 }
@@ -719,13 +723,14 @@ namespace TeltaNiaNet
                                 currentTile.hasBomb ||
                                 currentTile.hasEnemy;
 
-                    // A tile already reached is relinked to the cheaper parent, with its distance
-                    // and pathBlocked updated. It is not queued or listed again, so each tile
-                    // appears once in the result.
+                    // A tile already reached is relinked to the cheaper parent, with its cost,
+                    // distance and pathBlocked updated. It is not queued or listed again, so each
+                    // tile appears once in the result.
                     if (currentTile.previous != null)
                     {
                         if (currentTile.totalCost > stepCost)
                         {
+                            currentTile.totalCost = stepCost;
                             currentTile.previous = previous;
                             currentTile.distance = previous.distance + 1;
                             currentTile.pathBlocked = (previous.pathBlocked || nwp);

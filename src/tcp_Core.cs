@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using System.Threading;
 
 /// <summary>
 /// Shared TCP code for a text-line protocol. Each message is one line of ASCII text ended by a

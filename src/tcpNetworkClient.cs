@@ -50,7 +50,7 @@ public class TcpNetworkClient : tcp_Core, IDisposable
         catch(Exception ex) 
         {
             // No receive thread will dispose this client, so its socket is closed here. The
-            // TcpClient stays, so connected and disconnectFromServer can still read it.
+            // TcpClient itself stays, because disconnectFromServer and sendMessage still read it.
             client.tcpClient.Client.Close();
             this.p_log = ex.Message;
             this.p_connected = false;

@@ -20,9 +20,9 @@ public class bomb_class
         string[] args = text.Split(new Char [] {',', ' '});
         if(args.Length == 3)
         {
-            int x = Module1.eq(args[0], -1);
-            int y = Module1.eq(args[1], -1);
-            int state = Module1.eq(args[2], -1);
+            int x = Module1.readInt(args[0], -1);
+            int y = Module1.readInt(args[1], -1);
+            int state = Module1.readInt(args[2], -1);
             // A value of -1 marks a field that failed to read.
             if(x != -1 && y != -1 && state != -1)
             {
@@ -192,7 +192,7 @@ public partial class map_class
 
     protected void setHeight(string height)
     {
-        int val = Module1.et(height, 0);
+        int val = Module1.readInt(height, 0);
         if(val != this.size.Y)
         {
             // A dimension change discards the grid so the next buildMap allocates one at the new
@@ -204,7 +204,7 @@ public partial class map_class
 
     protected void setWidth(string width)
     {
-        int val = Module1.et(width, 0);
+        int val = Module1.readInt(width, 0);
         if (val != this.size.X)
         {
             this.ServerMap = null;
@@ -439,7 +439,7 @@ public class enemies_class
         // Expects exactly two space-separated fields: the player id, then the position.
         if (args.Length == 2)
         {
-            int playerId = Module1.es(args[0], -1);
+            int playerId = Module1.readInt(args[0], -1);
             if (playerId == -1)
             {
                 log = this.log;
@@ -460,7 +460,7 @@ public class enemies_class
             }
             // Every update marks the player alive again, including one previously flagged dead.
             player.dead = false;
-            player.position = Module1.er(args[1]);
+            player.position = Module1.readPoint(args[1]);
         }
         else
         {

@@ -11,29 +11,19 @@ public static class Module1
     /// <summary>
     /// Reads an int, or gives fallback when the text can't be read.
     /// </summary>
-    public static int eq(string text, int fallback)
+    public static int readInt(string text, int fallback)
     {
         int value;
         return int.TryParse(text, out value) ? value : fallback;
     }
 
-    public static int et(string text, int fallback)
-    {
-        return eq(text, fallback);
-    }
-
-    public static int es(string text, int fallback)
-    {
-        return eq(text, fallback);
-    }
-
     /// <summary>
     /// Reads a position "x,y" into a boxed Point. A field that can't be read gives 0.
     /// </summary>
-    public static ValueType er(string text)
+    public static ValueType readPoint(string text)
     {
         string[] xy = text.Split(',');
-        return new Point(eq(xy[0], 0), (xy.Length > 1) ? eq(xy[1], 0) : 0);
+        return new Point(readInt(xy[0], 0), (xy.Length > 1) ? readInt(xy[1], 0) : 0);
     }
 
     /// <summary>

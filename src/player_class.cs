@@ -21,14 +21,14 @@ public class player_class
     public void setX(string text)
     {
         Point p = (Point)this.position;
-        p.X = Module1.eq(text.Substring(2), p.X);
+        p.X = Module1.readInt(text.Substring(2), p.X);
         this.position = p;
     }
 
     public void setY(string text)
     {
         Point p = (Point)this.position;
-        p.Y = Module1.eq(text.Substring(2), p.Y);
+        p.Y = Module1.readInt(text.Substring(2), p.Y);
         this.position = p;
     }
 }

@@ -327,10 +327,9 @@ public partial class map_class
         return (this.inRange(x, y)) ? this.ServerMap[x, y] : null;
     }
 
-    public mapTile getTile(ValueType position)
+    public mapTile getTile(System.Drawing.Point position)
     {
-        System.Drawing.Point p = (System.Drawing.Point)position;
-        return this.getTile(p.X, p.Y);
+        return this.getTile(position.X, position.Y);
     }
 
     public void getBombTilesLine(int x, int y, int xDir, int yDir, int currentRange, List<mapTile> list)
@@ -393,10 +392,9 @@ public partial class map_class
        return list;
     }
 
-    public List<mapTile> getTilesInBombRange(ValueType position)
+    public List<mapTile> getTilesInBombRange(System.Drawing.Point position)
     {
-        System.Drawing.Point p = (System.Drawing.Point)position;
-        return this.getTilesInBombRange(p.X, p.Y);
+        return this.getTilesInBombRange(position.X, position.Y);
     }
 
     public void resetMap()

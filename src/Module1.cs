@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -18,9 +17,9 @@ public static class Module1
     }
 
     /// <summary>
-    /// Reads a position "x,y" into a boxed Point. A field that can't be read gives 0.
+    /// Reads a position "x,y" into a Point. A field that can't be read gives 0.
     /// </summary>
-    public static ValueType readPoint(string text)
+    public static Point readPoint(string text)
     {
         string[] xy = text.Split(',');
         return new Point(readInt(xy[0], 0), (xy.Length > 1) ? readInt(xy[1], 0) : 0);

@@ -1,12 +1,11 @@
-using System;
 using System.Drawing;
 
 /// <summary>
-/// One player on the map, ours or an enemy. position holds a boxed Point.
+/// One player on the map, ours or an enemy.
 /// </summary>
 public class player_class
 {
-    public ValueType position;
+    public Point position;
     public bool dead;
 
     public player_class()
@@ -20,15 +19,11 @@ public class player_class
     /// </summary>
     public void setX(string text)
     {
-        Point p = (Point)this.position;
-        p.X = Module1.readInt(text.Substring(2), p.X);
-        this.position = p;
+        this.position.X = Module1.readInt(text.Substring(2), this.position.X);
     }
 
     public void setY(string text)
     {
-        Point p = (Point)this.position;
-        p.Y = Module1.readInt(text.Substring(2), p.Y);
-        this.position = p;
+        this.position.Y = Module1.readInt(text.Substring(2), this.position.Y);
     }
 }

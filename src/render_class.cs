@@ -162,9 +162,9 @@ public class render_class
                 foreach (player_class enemy in enemies.getEnemies())
                 {
                     if (!enemy.dead)
-                        drawSprite(g, "character-s-01", (Point)enemy.position);
+                        drawSprite(g, "character-s-01", enemy.position);
                 }
-                drawSprite(g, "character-s-0", (Point)player1.position);
+                drawSprite(g, "character-s-0", player1.position);
 
                 foreach (mapTile tile in map.ServerMap)
                 {

@@ -225,7 +225,7 @@ namespace TeltaNiaNet
                         // direct step is taken only if the tile it leads to scores at least as
                         // high as the current tile.
                         if (currentPlacedBomb != null &&
-                            distance((Point)enemy.position, (Point)player.position) > 5)
+                            distance(enemy.position, player.position) > 5)
                         {
                             bestDir = moveTowardsEnemy(enemy);
                             tile = ActionMove2TilePointer(bestDir);
@@ -297,8 +297,8 @@ namespace TeltaNiaNet
         /// </summary>
         protected ActionMove moveTowardsEnemy(player_class enemy)
         {
-            Point enemyPos = (Point)enemy.position;
-            Point playerPos = (Point)player.position;
+            Point enemyPos = enemy.position;
+            Point playerPos = player.position;
             return getMoveFromDir(enemyPos.X - playerPos.X, enemyPos.Y - playerPos.Y);
         }
 
@@ -333,7 +333,7 @@ namespace TeltaNiaNet
         /// </summary>
         protected ActionMove getMoveFromStep(mapTile step)
         {
-            Point playerPos = (Point)player.position;
+            Point playerPos = player.position;
             return getMoveFromDir(step.position.X - playerPos.X, step.position.Y - playerPos.Y);
         }
 
@@ -355,8 +355,8 @@ namespace TeltaNiaNet
             int minDistance = MAX_ENEMY_DISTANCE;
             if (enemy != null)
             {
-                Point enemyPos = (Point)enemy.position;
-                Point playerPos = (Point)player.position;
+                Point enemyPos = enemy.position;
+                Point playerPos = player.position;
                 minDistance = Math.Abs(playerPos.X - enemyPos.X) +
                     Math.Abs(playerPos.Y - enemyPos.Y);
             }
@@ -426,7 +426,7 @@ namespace TeltaNiaNet
                     if (!(w == 0 && h == 0))
                     {
                         Size offset = new Size(w, h);
-                        Point tmpPos = Point.Add((Point)player.position, offset);
+                        Point tmpPos = Point.Add(player.position, offset);
                         mapTile tmpTile = map.getTile(tmpPos);
                         if (tmpTile != null && tmpTile.walkAble)
                         {
@@ -454,7 +454,7 @@ namespace TeltaNiaNet
         /// counts as threatened at once. Otherwise every bomb's blast range is scanned for the
         /// tile.
         /// </summary>
-        protected bool isThereABomb(ValueType position)
+        protected bool isThereABomb(Point position)
         {
             mapTile playerTile = map.getTile(position);
             if (playerTile.bombState >= 5 && playerTile.hasBomb == false)
@@ -480,7 +480,7 @@ namespace TeltaNiaNet
         /// of bombs and enemies, has bombState 5, and lies outside the blast range from position.
         /// An empty list gives false.
         /// </summary>
-        protected bool bombAndEscape(ValueType position, List<mapTile> accessibleTiles)
+        protected bool bombAndEscape(Point position, List<mapTile> accessibleTiles)
         {
             List<mapTile> mapTileList = map.getTilesInBombRange(position);
             foreach (mapTile tileX in accessibleTiles)
@@ -509,7 +509,7 @@ namespace TeltaNiaNet
         /// <summary>
         /// True when a crate, or a living enemy's tile, lies in the blast range from position.
         /// </summary>
-        protected bool bombImpactSomething(ValueType position)
+        protected bool bombImpactSomething(Point position)
         {
             List<mapTile> mapTileList = map.getTilesInBombRange(position);
             foreach (mapTile tile in mapTileList)
@@ -626,7 +626,7 @@ namespace TeltaNiaNet
                 tileX.hasBomb = true;
                 // Adopts the bomb that appears under the player after a Bomb action.
                 // blastingsBomber then counts it down and places no new bomb while it is held.
-                if (bomb.position == (Point)player.position && triedToPlaceBomb)
+                if (bomb.position == player.position && triedToPlaceBomb)
                 {
                     triedToPlaceBomb = false;
                     currentPlacedBomb = bomb;
@@ -835,70 +835,70 @@ namespace TeltaNiaNet
                         foreach(player_class e in enemies.getEnemies())
                         {
                             Point cellPos = cell.position;
-                            Point ePos = (Point)e.position;
+                            Point ePos = e.position;
                             // Enemies within Manhattan distance 2 pass this check, but a diagonal
                             // enemy, for example at (+1, +1), matches none of the straight-line
                             // tests below and adds nothing.
                             if (Math.Abs(cellPos.X - ePos.X) +
                                 Math.Abs(cellPos.Y - ePos.Y) <= 2)
                             {
-                                if (cell.position == (Point)e.position)
+                                if (cell.position == e.position)
                                     cell.score = cell.score + 100;
                                 else
                                 {
                                     up = cell.up;
                                     if (up != null)
                                     {
-                                        if (up.position == (Point)e.position)
+                                        if (up.position == e.position)
                                             cell.score = cell.score + 100;
                                         else
                                         {
                                             up = cell.up;
                                             if (up.walkAble &&
                                                 up.up != null &&
-                                                up.up.position == (Point)e.position)
+                                                up.up.position == e.position)
                                                 cell.score = cell.score + 100;
                                         }
                                     }
                                     down = cell.down;
                                     if (down != null)
                                     {
-                                        if (down.position == (Point)e.position)
+                                        if (down.position == e.position)
                                             cell.score = cell.score + 100;
                                         else
                                         {
                                             down = cell.down;
                                             if (down.walkAble &&
                                                 down.down != null &&
-                                                down.down.position == (Point)e.position)
+                                                down.down.position == e.position)
                                                 cell.score = cell.score + 100;
                                         }
                                     }
                                     left = cell.left;
                                     if (left != null)
                                     {
-                                        if (left.position == (Point)e.position)
+                                        if (left.position == e.position)
                                             cell.score = cell.score + 100;
                                         else
                                         {
                                             left = cell.left;
                                             if (left.walkAble &&
                                                 left.left != null &&
-                                                left.left.position == (Point)e.position)
+                                                left.left.position == e.position)
                                                 cell.score = cell.score + 100;
                                         }
                                     }
                                     right = cell.right;
                                     if (right != null)
                                     {
-                                        if (right.position == (Point)e.position)
+                                        if (right.position == e.position)
                                             cell.score = cell.score + 100;
                                         else
                                         {
                                             right = cell.right;
                                             if (right.walkAble &&
                                                 right.right != null &&
-                                                right.right.position == (Point)e.position)
+                                                right.right.position == e.position)
                                                 cell.score = cell.score + 100;
                                         }
                                     }
@@ -969,8 +969,8 @@ namespace TeltaNiaNet
             {
                 if (!enemy.dead)
                 {
-                    Point enemyPos = (Point)enemy.position;
-                    Point ourPos = (Point)player.position;
+                    Point enemyPos = enemy.position;
+                    Point ourPos = player.position;
                     int enemyDist = Math.Abs(ourPos.X - enemyPos.X) +
                                     Math.Abs(ourPos.Y - enemyPos.Y);
                     if (enemyDist < bestDistance)

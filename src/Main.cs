@@ -254,8 +254,6 @@ public partial class map_class
 
     public void setSize(string text)
     {
-        _GUIlog log;
-
         if(text.StartsWith("HEIGHT "))
         {
             // Skips the seven-character prefix "HEIGHT " to leave just the value.
@@ -268,9 +266,7 @@ public partial class map_class
             this.setWidth(width);
         }else
         {
-            log = this.log;
-            System.Drawing.Color redish = System.Drawing.Color.Red;
-            log.write("Error in map size from server", redish, log.DefaultBackground);
+            this.log.write("Error in map size from server", System.Drawing.Color.Red, this.log.DefaultBackground);
         }
     }
 
@@ -280,8 +276,7 @@ public partial class map_class
         if(text.Length == this.size.X)
             this.lines.Add(text);
         else{
-            System.Drawing.Color redish = System.Drawing.Color.Red;
-            this.log.write("ERROR! faulty map data, length=" + this.size.X + " got: " + text + "length: " + text.Length, redish, log.DefaultBackground);
+            this.log.write("ERROR! faulty map data, length=" + this.size.X + " got: " + text + "length: " + text.Length, System.Drawing.Color.Red, log.DefaultBackground);
         }
     }
 
@@ -303,9 +298,7 @@ public partial class map_class
         {
             for (int x = 0; x < l.Length; ++x)
             {
-                char c = l[x];
-                string code = c.ToString();
-                this.ServerMap[x, yVal].update(code);
+                this.ServerMap[x, yVal].update(l[x].ToString());
             }
             ++yVal;
         }
@@ -334,8 +327,7 @@ public partial class map_class
 
     public void getBombTilesLine(int x, int y, int xDir, int yDir, int currentRange, List<mapTile> list)
     {
-        mapTile t;
-        t = this.getTile(x, y);
+        mapTile t = this.getTile(x, y);
         // The blast covers at most two walkable tiles. A destructible tile is included and stops
         // it. Any other non-walkable tile, or leaving the map, stops it without being included.
         // Example: two grass tiles north of (5,5) add (5,4) and (5,3), while rock at (5,4) adds
@@ -432,7 +424,6 @@ public class enemies_class
 
     public void serverUpdate(string text)
     {
-        _GUIlog log; 
         string[] args = text.Split(' ');
         // Expects exactly two space-separated fields: the player id, then the position.
         if (args.Length == 2)
@@ -440,9 +431,7 @@ public class enemies_class
             int playerId = Module1.readInt(args[0], -1);
             if (playerId == -1)
             {
-                log = this.log;
-                System.Drawing.Color redish = System.Drawing.Color.Red;
-                log.write("Player input error: " + text, redish, log.DefaultBackground);
+                this.log.write("Player input error: " + text, System.Drawing.Color.Red, this.log.DefaultBackground);
                 return;
             }
 
@@ -462,9 +451,7 @@ public class enemies_class
         }
         else
         {
-            log = this.log;
-            System.Drawing.Color redish = System.Drawing.Color.Red;
-            log.write("Error in server playdata, all bets are off!", redish, log.DefaultBackground);
+            this.log.write("Error in server playdata, all bets are off!", System.Drawing.Color.Red, this.log.DefaultBackground);
         }
     }
 

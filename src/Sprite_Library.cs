@@ -30,8 +30,7 @@ public class Sprite_Library
             return true;
         }
         //error message...
-        string message = "Error adding sprite: "+name;
-        this.log.write(message, this.log.DefaultTextColor, this.log.DefaultBackground);
+        this.log.write("Error adding sprite: "+name, this.log.DefaultTextColor, this.log.DefaultBackground);
         return false;
     }
     /// <summary>

@@ -159,8 +159,7 @@ public class _Tcp_Logic
         {
             if (ShowDebug.Checked)
             {
-                System.Drawing.Color debugColor = System.Drawing.Color.Black;
-                log.write("server: " + text, debugColor);
+                log.write("server: " + text, System.Drawing.Color.Black);
             }
 
             //check server state to see what we are parsing
@@ -190,8 +189,7 @@ public class _Tcp_Logic
                 if (text.Equals("ENDOFROUND"))
                 {
                     //reset state
-                    System.Drawing.Color greenWin = System.Drawing.Color.Green;
-                    log.write("SCORE! Sudden Death(" + ai.suddenDeath + ")", greenWin);
+                    log.write("SCORE! Sudden Death(" + ai.suddenDeath + ")", System.Drawing.Color.Green);
                     resetState();
                     return;
                 }
@@ -200,8 +198,7 @@ public class _Tcp_Logic
                 if (text.Equals("DEAD"))
                 {
 
-                    System.Drawing.Color redLose = System.Drawing.Color.Red;
-                    log.write("GAME OVER! Sudden Death(" + ai.suddenDeath + ")", redLose);
+                    log.write("GAME OVER! Sudden Death(" + ai.suddenDeath + ")", System.Drawing.Color.Red);
 
                     //set game over. wait for ENDOFROUND
                     serverState = ServerState.gameover;
@@ -228,8 +225,7 @@ public class _Tcp_Logic
                 if (text.Equals("DEAD"))
                 {
 
-                    System.Drawing.Color redLose = System.Drawing.Color.Red;
-                    log.write("Still dead....", redLose);
+                    log.write("Still dead....", System.Drawing.Color.Red);
                     return;
                 }
 
@@ -309,8 +305,7 @@ public class _Tcp_Logic
                 {
                     if (ShowDebug.Checked)
                     {
-                        System.Drawing.Color blue = System.Drawing.Color.Blue;
-                        log.write("Incoming server MAP!", blue);
+                        log.write("Incoming server MAP!", System.Drawing.Color.Blue);
                     }
 
                     //clear temp map that will be replaced with new data
@@ -327,8 +322,7 @@ public class _Tcp_Logic
                 {
                     if (ShowDebug.Checked)
                     {
-                        System.Drawing.Color blue = System.Drawing.Color.Blue;
-                        log.write("Map received!",blue);
+                        log.write("Map received!", System.Drawing.Color.Blue);
                     }
                     // The state is reset before decoding, so a decode failure or an exception
                     // still leaves the parser ready for the next command.
@@ -339,14 +333,12 @@ public class _Tcp_Logic
                     {
                         if (ShowDebug.Checked)
                         {
-                            System.Drawing.Color green = System.Drawing.Color.Green;
-                            log.write("Map decoding success", green);
+                            log.write("Map decoding success", System.Drawing.Color.Green);
                         }
                     }
                     else
                     {
-                        System.Drawing.Color red = System.Drawing.Color.Red;
-                        log.write("Map decoding Failed", red);
+                        log.write("Map decoding Failed", System.Drawing.Color.Red);
                     }
 
                     //make an ai decision
@@ -376,19 +368,16 @@ public class _Tcp_Logic
                         tcpConnect.sendMessage(decision);
 
                     //calculate server time
-                    TimeSpan aiTotalTime = serverTimeFinish - serverTime;
-                    double aiMilliSec = aiTotalTime.TotalMilliseconds;
-                    double totalMove = this.totalMoveTime + aiMilliSec;
-                    this.totalMoveTime = totalMove;
+                    double aiMilliSec = (serverTimeFinish - serverTime).TotalMilliseconds;
+                    this.totalMoveTime += aiMilliSec;
                     if (aiMilliSec < minMove)
                         minMove = aiMilliSec;
                     if (aiMilliSec > maxMove)
                         maxMove = aiMilliSec;
                     // roundCounter is at least 1 here. For example, AI times of 10, 20 and 30 ms
                     // give an average of 20.
-                    double movAvg = totalMove / roundCounter;
-                    averageMove = movAvg;
-                    this.setAiTime("Ai Time: " + "Current(" + aiMilliSec + ") Min(" + minMove + ") Max(" + maxMove + ") Avg(" + movAvg + ")");
+                    averageMove = this.totalMoveTime / roundCounter;
+                    this.setAiTime("Ai Time: " + "Current(" + aiMilliSec + ") Min(" + minMove + ") Max(" + maxMove + ") Avg(" + averageMove + ")");
 
                     // The first map only records a timestamp. Later intervals run from one ENDMAP
                     // to the next, and resetState does not clear lastTime, so a new round's first
@@ -397,18 +386,14 @@ public class _Tcp_Logic
                     {
                         //calculate round time
                         System.DateTime currentTime = System.DateTime.UtcNow;
-                        TimeSpan tRoundtIME = currentTime - this.lastTime;
-                        // Holds milliseconds, the same unit as the AI times.
-                        double seconds = tRoundtIME.TotalMilliseconds;
-                        double total = this.totalRoundTime + seconds;
-                        this.totalRoundTime = total;
-                        if (seconds < minRound)
-                            minRound = seconds;
-                        if (seconds > maxRound)
-                            maxRound = seconds;
-                        double roundAvg = total / (roundCounter - 1);
-                        averageRound = roundAvg;
-                        this.setRoundTime("Round Time: " + "Current(" + seconds + ") Min(" + minRound + ") Max(" + maxRound + ") Avg(" + roundAvg + ")");
+                        double roundMilliSec = (currentTime - this.lastTime).TotalMilliseconds;
+                        this.totalRoundTime += roundMilliSec;
+                        if (roundMilliSec < minRound)
+                            minRound = roundMilliSec;
+                        if (roundMilliSec > maxRound)
+                            maxRound = roundMilliSec;
+                        averageRound = this.totalRoundTime / (roundCounter - 1);
+                        this.setRoundTime("Round Time: " + "Current(" + roundMilliSec + ") Min(" + minRound + ") Max(" + maxRound + ") Avg(" + averageRound + ")");
 
                         //save timestamp
                         this.lastTime = currentTime;
@@ -416,8 +401,7 @@ public class _Tcp_Logic
                     //initialize timestamp
                     else
                     {
-                        DateTime current = DateTime.UtcNow;
-                        lastTime = current;
+                        lastTime = DateTime.UtcNow;
                     }
 
                     return;
@@ -429,8 +413,7 @@ public class _Tcp_Logic
             }
 
             //if we are here then something is not working may need to clear out lines coming from server
-            System.Drawing.Color wrong = System.Drawing.Color.Red;
-            log.write("Unhandled server response: " + text, wrong);
+            log.write("Unhandled server response: " + text, System.Drawing.Color.Red);
             }
             
             catch (Exception e)
@@ -453,10 +436,7 @@ public class _Tcp_Logic
     {
         if (this.aiTime != null && this.aiTime.InvokeRequired)
         {
-            Object[] objArr = new Object[1];
-            objArr[0] = text;
-            TextEvent setter = new TextEvent(setAiTime);
-            this.aiTime.BeginInvoke(setter, objArr);
+            this.aiTime.BeginInvoke(new TextEvent(setAiTime), text);
         }
         else
         {
@@ -467,10 +447,7 @@ public class _Tcp_Logic
     {
         if (this.roundTime != null && this.roundTime.InvokeRequired)
         {
-            Object[] objArr = new Object[1];
-            objArr[0] = text;
-            TextEvent setter = new TextEvent(setRoundTime);
-            this.roundTime.BeginInvoke(setter, objArr);
+            this.roundTime.BeginInvoke(new TextEvent(setRoundTime), text);
         }
         else
         {

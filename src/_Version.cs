@@ -33,8 +33,7 @@ using System.Reflection;
         {
             get
             {
-                string sep = ".";
-                return this.major + sep + this.minor + sep + this.build;
+                return this.major + "." + this.minor + "." + this.build;
             }
         }
 
@@ -68,10 +67,9 @@ using System.Reflection;
         /// </summary>
         public bool GreaterThan(ref _Version xver)
         {
-            _Version ver = xver;
-            if (this.major > ver.major) return true;
-            if (this.major >= ver.major && this.minor > ver.minor) return true;
-            if (this.major >= ver.major && this.minor >= ver.minor && this.build > ver.build) return true;
+            if (this.major > xver.major) return true;
+            if (this.major >= xver.major && this.minor > xver.minor) return true;
+            if (this.major >= xver.major && this.minor >= xver.minor && this.build > xver.build) return true;
             return false;
         }
         public bool GreaterOrEqual(ref _Version xver)
@@ -81,8 +79,7 @@ using System.Reflection;
         }
         public bool Equal(ref _Version xver)
         {
-            _Version ver = xver;
-            if (this.major == ver.major && this.minor == ver.minor && this.build == ver.build) return true;
+            if (this.major == xver.major && this.minor == xver.minor && this.build == xver.build) return true;
             return false;
         }
 

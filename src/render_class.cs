@@ -16,15 +16,11 @@ public class render_class
         showWeights = true;
 
         drawFont = new System.Drawing.Font("Arial", 10);
-        System.Drawing.Color black = System.Drawing.Color.Black;
-        drawBrush = new System.Drawing.SolidBrush(black);
-        System.Drawing.Color green = System.Drawing.Color.Green;
-        drawBrushScore = new System.Drawing.SolidBrush(green);
-        System.Drawing.Color blue = System.Drawing.Color.Blue;
-        pathPen = new System.Drawing.Pen(blue);
+        drawBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+        drawBrushScore = new System.Drawing.SolidBrush(System.Drawing.Color.Green);
+        pathPen = new System.Drawing.Pen(System.Drawing.Color.Blue);
         // Alpha 90 of 255 makes the overlay about 35% opaque, so the tile beneath stays visible.
-        System.Drawing.Color aiOverlay = Color.FromArgb(90, 252, 48, 58);
-        overLayBrush = new System.Drawing.SolidBrush(aiOverlay);
+        overLayBrush = new System.Drawing.SolidBrush(Color.FromArgb(90, 252, 48, 58));
         sprites = new Sprite_Library();
         LoadSprites();
     }

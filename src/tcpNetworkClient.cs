@@ -61,8 +61,7 @@ public class TcpNetworkClient : tcp_Core, IDisposable
 		clientThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(handleClientComm));
 		clientThread.Start(client);
 
-		string server = "Connected to: "+this.ip+" port: "+this.port;
-		log.write(server, log.DefaultTextColor, log.DefaultBackground);
+		log.write("Connected to: "+this.ip+" port: "+this.port, log.DefaultTextColor, log.DefaultBackground);
         return true;
     }
     public bool connectToServer(string ip, int port)

@@ -53,7 +53,6 @@ public class tcp_Core
             client = (TcpClientNest)clientObj;
             NetworkStream clientStream = client.tcpClient.GetStream();
 
-            System.Int32 iTcpBuffer = BUFFER_SIZE;
             byte[] tcpdata = new byte[BUFFER_SIZE];
 
             while (true)
@@ -80,8 +79,7 @@ public class tcp_Core
                 {
                     p_connected = false;
                     if (verbose == true) log.write("TCP socket error: " + ex.Message, System.Drawing.Color.Red);
-                    if (client.tcpClient.Connected == false) break;
-                    else break;
+                    break;
                 }
 
                 if (nRead > 0)
@@ -236,7 +234,7 @@ public class tcp_Core
     {
         try
         {
-            NetworkStream clientStream = client1.tcpClient.GetStream();
+            client1.tcpClient.GetStream();
             return false;
         }
         catch (System.ObjectDisposedException ex)

@@ -139,15 +139,12 @@ namespace TeltaNiaNet
                 mv.valid = checkValidMovement(mv.tile);
                 if (mv.valid)
                 {
-                    mapTile tile = mv.tile;
-                    int weight;
-                    if (isThereABomb(tile.position))
+                    if (isThereABomb(mv.tile.position))
                     {
-                        weight = 50;
+                        mv.weigth = 50;
                     }
                     else
-                        weight = 10;
-                    mv.weigth = weight;
+                        mv.weigth = 10;
                 }
                 else
                 {
@@ -185,13 +182,12 @@ namespace TeltaNiaNet
             // below. Until then no further bomb is placed.
             if (currentPlacedBomb != null)
             {
-                int state = currentPlacedBomb.state;
-                if (state <= 0)
+                if (currentPlacedBomb.state <= 0)
                 {
                     currentPlacedBomb = null;
                 }
                 else
-                    currentPlacedBomb.state = state - 1;
+                    currentPlacedBomb.state--;
             }
 
             List<mapTile> currentPath = generatePaths();
@@ -519,8 +515,7 @@ namespace TeltaNiaNet
                     return true;
                 }
             }
-            List<player_class> playerList = enemies.getEnemies();
-            foreach (player_class turd in playerList)
+            foreach (player_class turd in enemies.getEnemies())
             {
                 if (!turd.dead)
                 {
@@ -853,7 +848,6 @@ namespace TeltaNiaNet
                                             cell.score = cell.score + 100;
                                         else
                                         {
-                                            up = cell.up;
                                             if (up.walkAble &&
                                                 up.up != null &&
                                                 up.up.position == e.position)
@@ -867,7 +861,6 @@ namespace TeltaNiaNet
                                             cell.score = cell.score + 100;
                                         else
                                         {
-                                            down = cell.down;
                                             if (down.walkAble &&
                                                 down.down != null &&
                                                 down.down.position == e.position)
@@ -881,7 +874,6 @@ namespace TeltaNiaNet
                                             cell.score = cell.score + 100;
                                         else
                                         {
-                                            left = cell.left;
                                             if (left.walkAble &&
                                                 left.left != null &&
                                                 left.left.position == e.position)
@@ -895,7 +887,6 @@ namespace TeltaNiaNet
                                             cell.score = cell.score + 100;
                                         else
                                         {
-                                            right = cell.right;
                                             if (right.walkAble &&
                                                 right.right != null &&
                                                 right.right.position == e.position)

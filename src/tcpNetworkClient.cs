@@ -131,7 +131,7 @@ public class TcpNetworkClient : tcp_Core, IDisposable
     /// <summary>
     /// Disconnects whether it is called from Dispose or from the finalizer.
     /// </summary>
-    protected virtual void Dispose(bool e)
+    protected virtual void Dispose(bool disposing)
     {
         this.disconnectFromServer();
     }

@@ -238,11 +238,11 @@ namespace TeltaNiaNet
                         if (bestDir != ActionMove.Idle)
                             return bestDir;
 
-                        foreach (player_class turd in enemies.getEnemies())
+                        foreach (player_class other in enemies.getEnemies())
                         {
-                            if (turd.position != enemy.position)
+                            if (other.position != enemy.position)
                             {
-                                bestDir = pathMoveTowardsEnemy(turd);
+                                bestDir = pathMoveTowardsEnemy(other);
                                 if (bestDir != ActionMove.Idle)
                                     return bestDir;
                             }
@@ -485,15 +485,15 @@ namespace TeltaNiaNet
                     !tileX.hasBomb && !tileX.hasEnemy &&
                     tileX.distance < 5 && tileX.bombState == 5)
                 {
-                    bool validSquare = false;
+                    bool inRange = false;
                     foreach (mapTile tile in mapTileList)
                     {
                         if (tile.position == tileX.position)
                         {
-                            validSquare = true;
+                            inRange = true;
                         }
                     }
-                    if (validSquare == false)
+                    if (inRange == false)
                     {
                         return true;
                     }
@@ -515,11 +515,11 @@ namespace TeltaNiaNet
                     return true;
                 }
             }
-            foreach (player_class turd in enemies.getEnemies())
+            foreach (player_class enemy in enemies.getEnemies())
             {
-                if (!turd.dead)
+                if (!enemy.dead)
                 {
-                    mapTile tileX = map.getTile(turd.position);
+                    mapTile tileX = map.getTile(enemy.position);
                     foreach (mapTile tile in mapTileList)
                     {
                         if (tileX.position == tile.position)
@@ -626,14 +626,14 @@ namespace TeltaNiaNet
                     triedToPlaceBomb = false;
                     currentPlacedBomb = bomb;
                 }
-                List<mapTile> bombList = map.getTilesInBombRange(bomb.position);
-                foreach (mapTile mapTile2 in bombList)
+                List<mapTile> blastTiles = map.getTilesInBombRange(bomb.position);
+                foreach (mapTile blastTile in blastTiles)
                 {
                     // Every tile in a bomb's range gains 105 minus the bomb's state, so a bomb at
                     // state 5 adds 100 and one at state 0 adds 105. bombState keeps the lowest
                     // state of all bombs covering the tile.
-                    mapTile2.weight = ((105 - bomb.state) + mapTile2.weight);
-                    mapTile2.bombState = Math.Min(mapTile2.bombState, bomb.state);
+                    blastTile.weight = ((105 - bomb.state) + blastTile.weight);
+                    blastTile.bombState = Math.Min(blastTile.bombState, bomb.state);
                 }
             }
             //mark enemy position
@@ -714,7 +714,7 @@ namespace TeltaNiaNet
                 {
 
                     int stepCost = currentTile.weight + currentCost;
-                    bool nwp = currentTile.destructable ||
+                    bool blocksPath = currentTile.destructable ||
                                 currentTile.hasBomb ||
                                 currentTile.hasEnemy;
 
@@ -728,7 +728,7 @@ namespace TeltaNiaNet
                             currentTile.totalCost = stepCost;
                             currentTile.previous = previous;
                             currentTile.distance = previous.distance + 1;
-                            currentTile.pathBlocked = (previous.pathBlocked || nwp);
+                            currentTile.pathBlocked = (previous.pathBlocked || blocksPath);
                         }
                     }
                     else
@@ -739,7 +739,7 @@ namespace TeltaNiaNet
                         queue.Enqueue(currentTile);
                         tiles.Add(currentTile);
                         currentTile.visitedPath = true;
-                        currentTile.pathBlocked = (previous.pathBlocked || nwp);
+                        currentTile.pathBlocked = (previous.pathBlocked || blocksPath);
                     }
                 }
             }

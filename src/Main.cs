@@ -96,7 +96,7 @@ public class mapTile
         this.weight = 0;
         this.distance = 0;
         this.score = 0;
-        this.bombState = 5;
+        this.bombState = abomb.BOMB_MAX_STATE;
         this.totalCost = MAX_COST;
         this.previous = null;
         this.visitedPath = false;
@@ -175,7 +175,7 @@ public class mapTile
         this.hasEnemy = false;
         this.pathBlocked = false;
         this.score = 0;
-        this.bombState = 5;
+        this.bombState = abomb.BOMB_MAX_STATE;
     }
     #endregion
 }
@@ -338,7 +338,7 @@ public partial class map_class
             {
                 list.Add(t);
                 ++currentRange;
-                if (currentRange >= 2)
+                if (currentRange >= abomb.BOMB_RANGE)
                     break;
                 else
                 {

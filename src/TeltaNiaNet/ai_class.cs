@@ -453,7 +453,7 @@ namespace TeltaNiaNet
         protected bool isThereABomb(Point position)
         {
             mapTile playerTile = map.getTile(position);
-            if (playerTile.bombState >= 5 && playerTile.hasBomb == false)
+            if (playerTile.bombState >= abomb.BOMB_MAX_STATE && playerTile.hasBomb == false)
             {//5 = max -> else there is a bomb around
                 foreach (abomb bomb in bombs.bombList)
                 {
@@ -483,7 +483,7 @@ namespace TeltaNiaNet
             {
                 if (tileX.walkAble && !tileX.pathBlocked && 
                     !tileX.hasBomb && !tileX.hasEnemy &&
-                    tileX.distance < 5 && tileX.bombState == 5)
+                    tileX.distance < 5 && tileX.bombState == abomb.BOMB_MAX_STATE)
                 {
                     bool inRange = false;
                     foreach (mapTile tile in mapTileList)
@@ -542,22 +542,22 @@ namespace TeltaNiaNet
             if (playerTile != null)
             {
                 mapTile up = playerTile.up;
-                if (up != null && up.hasEnemy && up.bombState < 5)
+                if (up != null && up.hasEnemy && up.bombState < abomb.BOMB_MAX_STATE)
                 {
                     return true;
                 }
                 mapTile down = playerTile.down;
-                if (down != null && down.hasEnemy && down.bombState < 5)
+                if (down != null && down.hasEnemy && down.bombState < abomb.BOMB_MAX_STATE)
                 {
                     return true;
                 }
                 mapTile left = playerTile.left;
-                if (left != null && left.hasEnemy && left.bombState < 5)
+                if (left != null && left.hasEnemy && left.bombState < abomb.BOMB_MAX_STATE)
                 {
                     return true;
                 }
                 mapTile right = playerTile.right;
-                if (right != null && right.hasEnemy && right.bombState < 5)
+                if (right != null && right.hasEnemy && right.bombState < abomb.BOMB_MAX_STATE)
                 {
                     return true;
                 }
